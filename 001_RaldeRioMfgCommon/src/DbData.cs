@@ -160,7 +160,7 @@ namespace RaldeRio.MfgCommon
 
             if (loginValidOnlyForOneDay)
             {
-                string timeStampReg = StringDecode(Registry.GetUserSetting("", "setting_d", ""));
+                string timeStampReg = StringDecode(Registry.GetUserSetting("DbDataConnect", "setting_d", ""));
                 if (!timeStamp.Equals(timeStampReg))
                 {
                     Registry.SetUserSetting("DbDataConnect", "setting_d", "");

@@ -102,7 +102,10 @@ namespace RaldeRio.MfgCommon
         public enum eFileLocation
         {
             TempFolder,
-            AppFolder
+            AppFolder,
+            LocalAppData,
+            RoamingThenCommon,
+            app_NotSpecified
         }
 
         public static string GetFullFileNameWoExt(eFileLocation eLocation)
@@ -113,6 +116,13 @@ namespace RaldeRio.MfgCommon
             {
                 case eFileLocation.AppFolder:
                     logFileName += Application.StartupPath;
+                    break;
+                case eFileLocation.LocalAppData:
+                    logFileName += Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                    break;
+                case eFileLocation.RoamingThenCommon:
+                    string roaming = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                    logFileName += roaming.Length > 0 ? roaming : Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                     break;
                 default:
                     logFileName += Environment.GetEnvironmentVariable("TEMP");

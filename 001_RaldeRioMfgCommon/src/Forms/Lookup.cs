@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Data;
 using System.Drawing;
+using Microsoft.VisualBasic.CompilerServices;
 
 namespace RaldeRio.MfgCommon.Forms
 {
@@ -637,6 +638,7 @@ namespace RaldeRio.MfgCommon.Forms
             this._DataGridView.DataSourceChanged += new System.EventHandler(this._DataGridView_DataSourceChanged);
             this._DataGridView.RowHeadersWidthChanged += new System.EventHandler(this._DataGridView_RowHeadersWidthChanged);
             this._DataGridView.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this._DataGridView_CellDoubleClick);
+            this._DataGridView.CellMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this._DataGridView_CellMouseClick);
             this._DataGridView.ColumnDisplayIndexChanged += new System.Windows.Forms.DataGridViewColumnEventHandler(this._DataGridView_ColumnDisplayIndexChanged);
             this._DataGridView.ColumnWidthChanged += new System.Windows.Forms.DataGridViewColumnEventHandler(this._DataGridView_ColumnWidthChanged);
             this._DataGridView.Scroll += new System.Windows.Forms.ScrollEventHandler(this._DataGridView_Scroll);
