@@ -33,6 +33,7 @@ namespace Tests.MfgCommon
             var login = Assert.IsType<SqlLoginForm>(Assert.Single(shown));
             Assert.Equal("srv", login.txtSrv.Text);
             Assert.True(login.txtSrv.ReadOnly);
+            Assert.Equal(System.Environment.UserName, login.txtUser.Text);
             con.Close();
 
             // the stored login is used again without a dialog on the same day
@@ -40,6 +41,14 @@ namespace Tests.MfgCommon
             shown = TestUi.Answer(f => false, () => ok = DbData.SqlConnect(null, ref again, "srv", "db", true, true, out err));
             Assert.True(ok, err);
             Assert.DoesNotContain(shown, f => f is SqlLoginForm);
+            again.Close();
+
+            // a login stored on another day asks for the password again
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\RaldeRio\RaldeRio.MfgCommon\DbDataConnect"))
+                key.SetValue("setting_d", "");
+            again = Db.Open();
+            shown = TestUi.Answer(f => f is SqlLoginForm l && LogIn(l, "secret"), () => ok = DbData.SqlConnect(null, ref again, "srv", "db", true, true, out err));
+            Assert.Single(shown, f => f is SqlLoginForm);
             again.Close();
         }
 
