@@ -6,7 +6,6 @@ using Autodesk.Connectivity.WebServices.ItemSvc;
 using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.DataManagement.Client.Framework.Vault.Settings;
 using RaldeRio.MfgCommon;
-using Microsoft.Web.Services3;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -561,7 +560,7 @@ namespace RaldeRio.VaultCommon
 
                 step = "CheckDestinationFolderExists";
                 // Checks that the destination folder is available before anything is downloaded.
-                if (!RaldeRio.MfgCommon.Filer.FileFolderAvailable(downloadAsFfn, ref errMsg)) throw new Exception(errMsg);
+                if (!RaldeRio.MfgCommon.Filer.FileFolderAvailable(downloadAsFfn, out errMsg)) throw new Exception(errMsg);
 
                 //STEP DeleteExistingFile
                 step = "DeleteExistingFile";

@@ -115,7 +115,7 @@ namespace RaldeRio.VaultCommon
                                     // multiplied by how many of the phantom sit directly under the
                                     // top item.
                                     int qtyPerBOMComp = bom.InstArray.FirstOrDefault(i => { return i.CldId == cldBOMComp_InParentsBOM.Id && i.ParId == 0; }).Quant;
-                                    FileBOMRow[] fileBOMRows_Recursed = GetFileBOMRows(cldBOMComp_InParentsBOM.XRefId, qtyPerBOMComp).ToArray();
+                                    FileBOMRow[] fileBOMRows_Recursed = GetFileBOMRows(cldBOMComp_InParentsBOM.XRefId, qtyPerBOMComp * cldQtyMultiplicator).ToArray();
                                     SumUpToExisting(fileBOMRows, fileBOMRows_Recursed);
 
                                     break;
@@ -133,8 +133,8 @@ namespace RaldeRio.VaultCommon
                                     fileBOMRow.Order = schmOcc.Order;
                                     step = "GetBOMQtys";
                                     double totalQty = 0;
-                                    fileBOMRow.Quant = GetQuantities(bom, fileBOMRow.BOMComp, schmOcc, ref totalQty);
-                                    fileBOMRow.TotalQty = totalQty;
+                                    fileBOMRow.Quant = GetQuantities(bom, fileBOMRow.BOMComp, schmOcc, ref totalQty) * cldQtyMultiplicator;
+                                    fileBOMRow.TotalQty = totalQty * cldQtyMultiplicator;
                                     step = "GetBOMCompAttrs";
                                     fileBOMRow.PopulateBOMCompAttrs(schmOcc.CompId, bom);
                                     SumUpToExisting(fileBOMRows, new FileBOMRow[] { fileBOMRow });
@@ -261,8 +261,8 @@ namespace RaldeRio.VaultCommon
 
         private void SumUpToExisting(List<FileBOMRow> fbrsExisting, IEnumerable<FileBOMRow> fbrsToAdd)
         {
-            // Rows with the same file and UniqueId are meant to be merged by adding their counts
-            // and totals; non-file components match on UniqueId alone.
+            // Rows with the same file and UniqueId are merged by adding their counts and totals;
+            // non-file components match on UniqueId alone.
             if (fbrsToAdd == null || fbrsToAdd.Count() == 0) return;
             if (fbrsExisting == null) fbrsExisting = new List<FileBOMRow>();
 
@@ -271,11 +271,11 @@ namespace RaldeRio.VaultCommon
                 FileBOMRow exist = null;
                 if (fbrToAdd.BOMComp.CompTyp == AWC.ComponentTypeEnum.kFileComponent)
                 {
-                    fbrsExisting.FirstOrDefault(r => { return r.FileId == fbrToAdd.FileId && r.BOMComp.UniqueId.Equals(fbrToAdd.BOMComp.UniqueId); });
+                    exist = fbrsExisting.FirstOrDefault(r => { return r.FileId == fbrToAdd.FileId && r.BOMComp.UniqueId.Equals(fbrToAdd.BOMComp.UniqueId); });
                 }
                 else
                 {
-                    fbrsExisting.FirstOrDefault(r => { return r.BOMComp.UniqueId.Equals(fbrToAdd.BOMComp.UniqueId); });
+                    exist = fbrsExisting.FirstOrDefault(r => { return r.BOMComp.UniqueId.Equals(fbrToAdd.BOMComp.UniqueId); });
                 }
 
                 if (exist == null) fbrsExisting.Add(fbrToAdd);

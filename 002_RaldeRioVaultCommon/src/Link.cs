@@ -173,7 +173,7 @@ namespace RaldeRio.VaultCommon
             string permLink = "";
             // Trailing '=' padding is trimmed here, and the format below adds a single "=" back
             // after the "m"-prefixed id.
-            permLink = this._vltCon.WebServiceManager.KnowledgeVaultService.GetPersistentIds(this._VeLinkObjectType.ToUpper(), new long[] { this._EntId }, EntPersistOpt.Latest).FirstOrDefault<string>();
+            permLink = this._vltCon.WebServiceManager.KnowledgeVaultService.GetPersistentIds(this._VeLinkObjectType.ToUpper(), new long[] { entityId }, linkType).FirstOrDefault<string>();
             permLink = permLink.TrimEnd(new char[] { '=' });
 
             Uri uri = new Uri(this._vltCon.WebServiceManager.InformationService.Url);

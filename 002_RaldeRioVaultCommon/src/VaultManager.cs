@@ -464,10 +464,9 @@ namespace RaldeRio.VaultCommon
             bool isMember = false;
             try
             {
-                // Any exception from the lookup is swallowed, so the result is false whenever the
-                // call fails and true whenever it returns.
-                VltCn.WebServiceManager.AdminService.GetGroupByName(groupName);
-                isMember = true;
+                // Any exception from the lookup is swallowed, so an unknown group gives false.
+                var group = VltCn.WebServiceManager.AdminService.GetGroupByName(groupName);
+                isMember = VltCn.WebServiceManager.AdminService.GetMemberUsersByGroupId(group.Id).Any(u => u.Id == VltCn.UserID);
             }
             catch { }
             return isMember;
