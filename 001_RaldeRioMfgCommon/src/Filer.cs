@@ -130,7 +130,7 @@ namespace RaldeRio.MfgCommon
             }
 
             logFileName += '\\' + Environment.GetCommandLineArgs()[0].Substring(
-              Environment.GetCommandLineArgs()[0].LastIndexOf(@"\") + 1);
+              Environment.GetCommandLineArgs()[0].LastIndexOfAny(new[] { '\\', '/' }) + 1);
             return logFileName;
         }
     }

@@ -40,22 +40,22 @@ namespace Tests.MfgCommon
         public void LogFileNames_FollowTheLocation()
         {
             string day = DateTime.Now.ToString("yyyy-MM-dd");
-            Assert.Equal(Filer.GetFullFileNameWoExt(Filer.eFileLocation.TempFolder) + "_" + day + ".log", Filer.GetLogFullFileName());
-            Assert.StartsWith(Environment.GetEnvironmentVariable("TEMP") + "\\", Filer.GetFullFileNameWoExt(Filer.eFileLocation.app_NotSpecified));
-            Assert.StartsWith(System.Windows.Forms.Application.StartupPath + "\\", Filer.GetFullFileNameWoExt());
-            Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\", Filer.GetFullFileNameWoExt(Filer.eFileLocation.LocalAppData));
-            Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\", Filer.GetFullFileNameWoExt(Filer.eFileLocation.RoamingThenCommon));
+            string program = "\\" + Path.GetFileName(Environment.GetCommandLineArgs()[0]);
+            Assert.Equal(Environment.GetEnvironmentVariable("TEMP") + program + "_" + day + ".log", Filer.GetLogFullFileName());
+            Assert.Equal(Environment.GetEnvironmentVariable("TEMP") + program, Filer.GetFullFileNameWoExt(Filer.eFileLocation.app_NotSpecified));
+            Assert.Equal(System.Windows.Forms.Application.StartupPath + program, Filer.GetFullFileNameWoExt());
+            Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + program, Filer.GetFullFileNameWoExt(Filer.eFileLocation.LocalAppData));
+            Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + program, Filer.GetFullFileNameWoExt(Filer.eFileLocation.RoamingThenCommon));
         }
 
         [Fact]
         public void Logger_AppendsDatedLines_AndNeverThrows()
         {
-            string log = Filer.GetLogFullFileName(Filer.eFileLocation.LocalAppData);
-            Assert.True(Filer.FileFolderAvailable(log, out _));
+            string log = Path.Combine(Environment.GetEnvironmentVariable("TEMP"), Path.GetFileName(Environment.GetCommandLineArgs()[0]) + "_" + DateTime.Now.ToString("yyyy-MM-dd") + ".log");
             string mark = Guid.NewGuid().ToString();
-            Logger.WriteLog(Filer.eFileLocation.LocalAppData, Logger.eLogLevel.Error, mark, new InvalidOperationException("broken"));
-            Logger.WriteLog(Filer.eFileLocation.LocalAppData, Logger.eLogLevel.Debug, mark, null);
-            string[] lines = Array.FindAll(File.ReadAllLines(log.Replace('\\', '/')), l => l.Contains(mark));
+            Logger.WriteLog(Filer.eFileLocation.TempFolder, Logger.eLogLevel.Error, mark, new InvalidOperationException("broken"));
+            Logger.WriteLog(Filer.eFileLocation.TempFolder, Logger.eLogLevel.Debug, mark, null);
+            string[] lines = Array.FindAll(File.ReadAllLines(log), l => l.Contains(mark));
             Assert.Equal(2, lines.Length);
             Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), lines[0]);
             Assert.Contains("Error", lines[0]);

@@ -175,5 +175,15 @@ namespace Tests.MfgCommon
                 Assert.Equal(100, second._DataGridView.Columns["name"].Width);
             }
         }
+
+        [Fact]
+        public void Layout_IsKept_WhenRepopulatedByTableWithTheSameAlias()
+        {
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\RaldeRio\RaldeRio.MfgCommon\DataGridViewLayout_lkRefresh", false);
+            lookup._PopulateByTable(Parts(), "lkRefresh");
+            lookup._DataGridView.Columns["name"].Width = 180;
+            lookup._PopulateByTable(Parts(), "lkRefresh");
+            Assert.Equal(180, lookup._DataGridView.Columns["name"].Width);
+        }
     }
 }

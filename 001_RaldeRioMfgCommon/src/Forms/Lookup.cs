@@ -74,8 +74,10 @@ namespace RaldeRio.MfgCommon.Forms
         public void _PopulateByTable(DataTable table, string layoutAlias)
         {
             _LayoutAlias = layoutAlias;
+            PopulateDataSourceInProgress = true;
             DataPopulateStartedAt = DateTime.Now;
             Table = table;
+            PopulateDataSourceInProgress = false;
         }
 
         private void SetDataTable(string query)
