@@ -113,7 +113,8 @@ namespace RaldeRio.MfgCommon
                     {
                         comboBox.Items.Insert(0, preselectedValue);
                     }
-                    comboBox.SelectedIndex = 0;
+                    if (comboBox.Items.Count > 0)
+                        comboBox.SelectedIndex = 0;
                 }
 
             }
@@ -188,6 +189,7 @@ namespace RaldeRio.MfgCommon
                     if (l.DialogResult != DialogResult.OK)
                     {  // neni zadano heslo
                         errMsg = "přihlášení zrušeno uživatelem";
+                        l.Dispose();
                         break;
                     }
                     server = l.txtSrv.Text;
@@ -310,7 +312,7 @@ namespace RaldeRio.MfgCommon
                     if (dbType == DbType.MsSql)
                         ret = sN + "'" + dataFieldValue.ToString().Replace("'", "''").Replace("\r\n", "'+CHAR(13)+CHAR(10)+" + sN + "'") + "'";
                     if (dbType == DbType.MySql)
-                        ret = String.Format("\"{0}\"", dataFieldValue.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "\"+CHAR(13)+CHAR(10)+\""));
+                        ret = String.Format("\"{0}\"", dataFieldValue.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "\\r\\n"));
                     //********************************************
                     break;
                 case "boolean":
@@ -591,7 +593,7 @@ namespace RaldeRio.MfgCommon
             // vypsat nazvy fieldu v dane tabulce
             string sCmdText =
               "SELECT data_type, is_nullable,character_maximum_length FROM information_schema.COLUMNS " +
-                   "WHERE table_name LIKE '{0}' AND column_name LIKE '{1}'";
+                   "WHERE table_name = '{0}' AND column_name = '{1}'";
 
             cmd.CommandText = String.Format(sCmdText, (tableName ?? "").Replace("'", "''"), (fieldName ?? "").Replace("'", "''"));
             using (IDataReader reader = cmd.ExecuteReader())
@@ -623,7 +625,8 @@ namespace RaldeRio.MfgCommon
 
                 Color clr = Color.FromArgb(255, 192, 192); // RED
                 if (iErrLevel < 2) clr = Color.FromArgb(255, 255, 192); // YELLOW
-                if (iErrLevel > 0)
+                if (iErrLevel < 1) clr = defaultColor; // bez chyby zpet na vychozi barvu
+                if (iErrLevel >= 0)
                 {
                     for (int iCol = 0; iCol < dataGridView.Columns.Count; iCol++)
                         dataGridView.Rows[i].Cells[iCol].Style.BackColor = clr;
@@ -697,7 +700,8 @@ namespace RaldeRio.MfgCommon
                     cmd.Parameters.AddWithValue(p.ParameterName, p.Value);
                 }
 
-                executeResult = cmd.ExecuteReader();
+                // spojeni zustava otevrene pro reader a zavre se s nim
+                executeResult = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 cmd.Parameters.CopyTo(paramArray, 0);
 
                 ret = true;
@@ -708,8 +712,9 @@ namespace RaldeRio.MfgCommon
             }
             finally
             {
-                try { cnn.Close(); }
-                catch { }
+                if (!ret)
+                    try { cnn.Close(); }
+                    catch { }
             }
 
             return ret;

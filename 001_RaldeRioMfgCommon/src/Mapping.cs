@@ -25,9 +25,9 @@ namespace RaldeRio.MfgCommon
             DataColumn dc;
             foreach (var item in sqlParmMappings)
             {
-                // Type.GetType gets the DbType enum name with no namespace (for example "String"),
-                // so most names resolve to null and the column keeps the default string type.
-                dc = new DataColumn(item.DataTableColumnName, Type.GetType(item.DataTableColumnDbType.ToString()));
+                // The DbType name with the System namespace gives the column type (for example
+                // System.Int32); names with no such type (AnsiString, ...) keep the default string type.
+                dc = new DataColumn(item.DataTableColumnName, Type.GetType("System." + item.DataTableColumnDbType.ToString()) ?? typeof(string));
                 switch (item.DataTableColumnDbType)
                 {
                     case DbType.String:

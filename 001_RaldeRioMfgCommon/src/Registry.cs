@@ -17,10 +17,10 @@ namespace RaldeRio.MfgCommon
       // Software\RaldeRio.
       string strGUID = "Software\\RaldeRio\\" + Assembly.GetCallingAssembly().GetName().Name + "\\" + sOptionalSectionName;
       RegistryKey myKey;
-      // CreateSubKey opens the key or creates it, so the first write needs no setup. The key is
-      // not disposed.
+      // CreateSubKey opens the key or creates it, so the first write needs no setup.
       myKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(strGUID);
-      myKey.SetValue(sKeyName, sValue);
+      using (myKey)
+        myKey.SetValue(sKeyName, sValue);
     }
 
     // smazat uživatelské nastavení z registrů
@@ -31,13 +31,16 @@ namespace RaldeRio.MfgCommon
 
       string strGUID = "Software\\RaldeRio\\" + Assembly.GetCallingAssembly().GetName().Name + "\\" + sOptionalSectionName;
       RegistryKey myKey;
-      myKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(strGUID);
+      myKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(strGUID, true);
+      if (myKey == null)
+        return;
       try
       {
         // A missing value throws, and the catch turns that into a silent no-op.
         myKey.DeleteValue(sKeyName);
       }
       catch { }
+      myKey.Close();
     }
 
     // smazat celou sekci nastavení
@@ -77,9 +80,9 @@ namespace RaldeRio.MfgCommon
         if (myKey == null)
           return sDefaultValue;
       }
-      // A value that is missing returns sDefaultValue. A null default with a missing value would
-      // throw on ToString.
-      return myKey.GetValue(sKeyName, sDefaultValue).ToString();
+      // A value that is missing returns sDefaultValue, a null default too.
+      using (myKey)
+        return myKey.GetValue(sKeyName, sDefaultValue)?.ToString();
     }
   }
 }

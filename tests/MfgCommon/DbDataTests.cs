@@ -63,7 +63,13 @@ namespace Tests.MfgCommon
         {
             Assert.Equal("N'O''Neil'+CHAR(13)+CHAR(10)+N'x'", DbData.GetStringValueForDatabaseInsert("O'Neil\r\nx", true));
             Assert.Equal("'a'", DbData.GetStringValueForDatabaseInsert('a', false));
-            Assert.Equal("\"C:\\\\a \\\"b\\\"\"+CHAR(13)+CHAR(10)+\"c\"", DbData.GetStringValueForDatabaseInsert("C:\\a \"b\"\r\nc", true, DbData.DbType.MySql));
+            string mySql = DbData.GetStringValueForDatabaseInsert("C:\\a \"b\"\r\nc", true, DbData.DbType.MySql);
+            Assert.Equal("\"C:\\\\a \\\"b\\\"\\r\\nc\"", mySql);
+            using (var con = new System.Data.Odbc.OdbcConnection(Db.ConnectionString.Replace("'MSSQL'", "''")))
+            {
+                con.Open();
+                Assert.Equal("C:\\a \"b\"\r\nc", new System.Data.Odbc.OdbcCommand("SELECT " + mySql, con).ExecuteScalar());
+            }
             Assert.Equal("NULL", DbData.GetStringValueForDatabaseInsert(null, true));
             Assert.Equal("NULL", DbData.GetStringValueForDatabaseInsert(DBNull.Value, true));
             Assert.Equal("1", DbData.GetStringValueForDatabaseInsert(true, true));
@@ -123,7 +129,7 @@ namespace Tests.MfgCommon
                 form.Show();
                 DbData.UpdateDataGridViewRowsBackColor(grid);
                 Color Back(int row) => grid.Rows[row].Cells[0].Style.BackColor;
-                Assert.True(Back(0).IsEmpty);
+                Assert.Equal(grid.DefaultCellStyle.BackColor, Back(0));
                 Assert.Equal(Color.FromArgb(255, 255, 192), Back(1));
                 Assert.Equal(Color.FromArgb(255, 192, 192), Back(2));
                 Assert.Equal(Color.FromArgb(255, 192, 192), grid.Rows[2].Cells[1].Style.BackColor);

@@ -34,7 +34,7 @@ namespace Tests.MfgCommon
             t.Columns.Add("active", typeof(bool));
             t.Rows.Add(1, "Šroub M6", 10, new DateTime(2024, 1, 5), true);
             t.Rows.Add(2, "Matice M6", 25, new DateTime(2024, 2, 10), false);
-            t.Rows.Add(3, "Sroubek", 5, new DateTime(2024, 3, 15), true);
+            t.Rows.Add(3, "Sroubek", 5, new DateTime(2024, 3, 15, 14, 30, 0), true);
             return t;
         }
 
@@ -80,6 +80,19 @@ namespace Tests.MfgCommon
             TestUi.Pump(() => false, 400);
             Assert.Equal(new[] { "Matice M6", "Sroubek" }, Names);
             Assert.Equal("[created]>=#2024-02-01#", ((DataTable)lookup._DataGridView.DataSource).DefaultView.RowFilter);
+
+            // the upper date bound takes the whole day
+            var to = (DateTimePicker)Filter("created").Control2nd;
+            to.Value = new DateTime(2024, 3, 15);
+            to.Checked = true;
+            TestUi.Pump(() => false, 400);
+            Assert.Equal(new[] { "Matice M6", "Sroubek" }, Names);
+
+            // case-sensitive filtering keeps the typed case
+            lookup._FilterCaseSensitive = true;
+            ((DataTable)lookup._DataGridView.DataSource).CaseSensitive = true;
+            TypeAndWait(Filter("name").Control, "*roub");
+            Assert.Equal(new[] { "Sroubek" }, Names);
         }
 
         [Fact]
@@ -119,7 +132,14 @@ namespace Tests.MfgCommon
 
             Filter("name").Control.Text = "sroub";
             Raise(Filter("name").Control, "OnKeyPress", new KeyPressEventArgs('\r'));
-            Assert.EndsWith("WHERE ([name] LIKE 'sroub%' OR [name] LIKE 'sroub%') AND [active]=1", adapter.SelectCommand.CommandText);
+            Assert.EndsWith("WHERE (UPPER([name]) LIKE 'SROUB%' OR UPPER([name]) LIKE 'SROUB%') AND [active]=1", adapter.SelectCommand.CommandText);
+
+            // after a failed query the filters still follow the columns
+            Db.Exec("DROP TABLE lk_parts");
+            Assert.Single(TestUi.Answer(f => false, () => Raise(Filter("name").Control, "OnKeyPress", new KeyPressEventArgs('\r'))));
+            int width = Filter("name").Control.Width + 30;
+            lookup._DataGridView.Columns["name"].Width = width;
+            Assert.Equal(width, Filter("name").Control.Width);
         }
 
         [Fact]

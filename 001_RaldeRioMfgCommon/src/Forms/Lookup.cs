@@ -87,17 +87,23 @@ namespace RaldeRio.MfgCommon.Forms
             PopulateDataSourceInProgress = true;
 
             DataPopulateStartedAt = DateTime.Now;
-            if (_DbDataAdapter != null)
+            try
             {
-                // This replaces the adapter's command text on every call. From here on, the
-                // caller's query survives only inside _DbSelectQueryBase.
-                _DbDataAdapter.SelectCommand.CommandText = query;
-                Table = DbData.GetDataTable(_DbDataAdapter);
+                if (_DbDataAdapter != null)
+                {
+                    // This replaces the adapter's command text on every call. From here on, the
+                    // caller's query survives only inside _DbSelectQueryBase.
+                    _DbDataAdapter.SelectCommand.CommandText = query;
+                    Table = DbData.GetDataTable(_DbDataAdapter);
+                }
+                else
+                    throw new Exception("CS:inappropriate method usage");
             }
-            else
-                throw new Exception("CS:inappropriate method usage");
-
-            PopulateDataSourceInProgress = false;
+            finally
+            {
+                // a failed query leaves the flag clear too, so the filters keep following the grid
+                PopulateDataSourceInProgress = false;
+            }
         }
 
         string _DbSelectQueryBase
@@ -501,15 +507,16 @@ namespace RaldeRio.MfgCommon.Forms
                             System.DateTime dateTime = ((DateTimePicker)filter.Control).Value.Date;
                             // A DataView RowFilter needs #yyyy-MM-dd# date literals. Database
                             // queries take the formatting from DbData. Only the date part is used,
-                            // so both bounds are inclusive whole days.
+                            // and the upper bound is below the next day, so both bounds are
+                            // inclusive whole days.
                             value = _DbDataAdapter == null ? string.Format("#{0:yyyy-MM-dd}#", dateTime) : DbData.GetStringValueForDatabaseInsert(dateTime, false);
                             conditions.Add(string.Format("[{0}]>={1}", filter.Name, value));
                         }
                         if (((DateTimePicker)filter.Control2nd).Checked)
                         {
-                            System.DateTime dateTime = ((DateTimePicker)filter.Control2nd).Value.Date;
+                            System.DateTime dateTime = ((DateTimePicker)filter.Control2nd).Value.Date.AddDays(1);
                             value = _DbDataAdapter == null ? string.Format("#{0:yyyy-MM-dd}#", dateTime) : DbData.GetStringValueForDatabaseInsert(dateTime, false);
-                            conditions.Add(string.Format("[{0}]<={1}", filter.Name, value));
+                            conditions.Add(string.Format("[{0}]<{1}", filter.Name, value));
                         }
                         break;
                     case LookupFilterTypes.Text:
@@ -524,16 +531,22 @@ namespace RaldeRio.MfgCommon.Forms
                                 value += "*";
                             value = value.Replace('*', '%').Replace('?', '_');
 
-                            if (_FilterCaseSensitive)
+                            // Without case sensitivity both sides are uppercased. A RowFilter has no
+                            // UPPER and compares by the table's CaseSensitive, so only a database
+                            // query wraps the column in _FilterQueryUppercaseKeyword.
+                            string column = string.Format("[{0}]", filter.Name);
+                            if (!_FilterCaseSensitive)
                             {
                                 value = value.ToUpper();
+                                if (_DbDataAdapter != null)
+                                    column = string.Format("{0}({1})", _FilterQueryUppercaseKeyword, column);
                             }
 
                             if (_FilterDiacriticsSensitive)
-                                conditions.Add(string.Format("[{0}] LIKE {1}", filter.Name, DbData.GetStringValueForDatabaseInsert(value, false)));
+                                conditions.Add(string.Format("{0} LIKE {1}", column, DbData.GetStringValueForDatabaseInsert(value, false)));
                             else
-                                conditions.Add(string.Format("([{0}] LIKE {1} OR [{0}] LIKE {2})",
-                                    filter.Name, DbData.GetStringValueForDatabaseInsert(value, false), DbData.GetStringValueForDatabaseInsert(Gadgets.RemoveDiacritics(value), false)));
+                                conditions.Add(string.Format("({0} LIKE {1} OR {0} LIKE {2})",
+                                    column, DbData.GetStringValueForDatabaseInsert(value, false), DbData.GetStringValueForDatabaseInsert(Gadgets.RemoveDiacritics(value), false)));
                         }
                         break;
                     default: continue;
