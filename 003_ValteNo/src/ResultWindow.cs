@@ -53,7 +53,7 @@ namespace ValteNo
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.Filter = "CSV|*.csv|Textový soubor|*.txt";
             dlg.Title = "Expot list";
-            dlg.InitialDirectory = Path.GetDirectoryName("C:\\");
+            dlg.InitialDirectory = "C:\\";
             dlg.CheckPathExists = true;
             dlg.CheckFileExists = false;
             dlg.DefaultExt = "csv";
@@ -65,18 +65,21 @@ namespace ValteNo
                 {
                     // Opens in append mode, so exporting to an existing file adds a new header
                     // block below its contents instead of replacing them.
-                    StreamWriter file = new System.IO.StreamWriter(dlg.FileName, true);
-                    file.WriteLine("==========================================================================================");
-                    file.WriteLine(string.Format("{0}:  {1} {2}.", now.ToString(), Properties.Resources.Msg_ExportNumbersFromNumberScheme, schmemeName));
-                    file.WriteLine("==========================================================================================");
-                    file.WriteLine();
-
-                    for (int i = 0; i < numbers.Count; i++)
+                    // The using closes the file also when a write fails.
+                    using (StreamWriter file = new System.IO.StreamWriter(dlg.FileName, true))
                     {
-                        file.WriteLine(numbers[i].ToString());
+                        file.WriteLine("==========================================================================================");
+                        file.WriteLine(string.Format("{0}:  {1} {2}.", now.ToString(), Properties.Resources.Msg_ExportNumbersFromNumberScheme, schmemeName));
+                        file.WriteLine("==========================================================================================");
+                        file.WriteLine();
+
+                        for (int i = 0; i < numbers.Count; i++)
+                        {
+                            file.WriteLine(numbers[i].ToString());
+                        }
+                        // Close file.
+                        file.Close();
                     }
-                    // Close file.
-                    file.Close();
 
                 }
             }
