@@ -73,12 +73,12 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Services
         public FileManager(Connection connection) { _connection = connection; }
         private VaultState State => _connection.WebServiceManager.State;
 
-        /// <summary>Stores the stream's content as version 1 of a new file in the folder; the stream is closed.</summary>
+        /// <summary>Stores the stream's content as version 1 of a new file in the folder; the stream stays open, for its caller to close.</summary>
         public FileIteration AddFile(Folder parent, string fileName, string comment, DateTime lastWrite, object associations, object bom,
             WS.FileClassification classification, bool hidden, Stream stream)
         {
             var content = new MemoryStream();
-            using (stream) stream.CopyTo(content);
+            stream.CopyTo(content);
             return new FileIteration(_connection, State.AddFile(parent.Wrapped.Id, fileName, content.ToArray(), lastWrite));
         }
 

@@ -455,12 +455,15 @@ namespace RaldeRio.VaultCommon
 
                     step = "upload file (Add)";
 
-                    Stream m_stream = System.IO.File.Open(sourceFullFileName, FileMode.Open, FileAccess.Read);
-                    // lastWrite defaults to the source file's last write time when
-                    // DateTime.MinValue is passed in, so the vaulted file keeps the local
-                    // timestamp.
-                    var vaultedFile = vltCn.FileManager.AddFile(pobjfolderTarget, vaultFileName, vaultComment,
-                                lastWrite, null, null, FileClassification.None, false, m_stream);
+                    // The stream is closed once the file is added, so the local file is not left locked.
+                    using (Stream m_stream = System.IO.File.Open(sourceFullFileName, FileMode.Open, FileAccess.Read))
+                    {
+                        // lastWrite defaults to the source file's last write time when
+                        // DateTime.MinValue is passed in, so the vaulted file keeps the local
+                        // timestamp.
+                        var vaultedFile = vltCn.FileManager.AddFile(pobjfolderTarget, vaultFileName, vaultComment,
+                                    lastWrite, null, null, FileClassification.None, false, m_stream);
+                    }
                     bUploaded = true;
                 }
                 else

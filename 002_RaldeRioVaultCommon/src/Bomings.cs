@@ -101,7 +101,7 @@ namespace RaldeRio.VaultCommon
 					else if (compBOMInst.ParId == 0)
 					{
 						schemQty += GetOverdeQty(compBOMInst);
-						break;
+						continue;
 					}
 					else if ((from c in bom.CompArray where c.Id == compBOMInst.ParId select c).Single().XRefId >= 0)
 					{

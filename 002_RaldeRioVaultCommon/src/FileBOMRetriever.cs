@@ -187,12 +187,18 @@ namespace RaldeRio.VaultCommon
                     }
 
                     // ParId 0 marks a first-level instance, so there is no parent chain to
-                    // multiply through.
-                    if (i.ParId == 0) break;
+                    // multiply through; the part's further instances are still counted.
+                    if (i.ParId == 0) continue;
 
                     // recursive quantity
                     AWC.BOMInst iterBOMInst = i;
                     AWC.BOMComp iterBOMComp_InParentsBOM_grandchild = bom.CompArray.FirstOrDefault((AWC.BOMComp c) => { return c.Id == iterBOMInst.ParId; });
+                    // Only this instance's share is multiplied below; what the earlier instances
+                    // counted is set aside and added back afterwards.
+                    int earlierFactor = actualFactor - i.Quant;
+                    double earlierTotal = quantOverdeSet ? 0 : earlierFactor * totalBaseQty;
+                    actualFactor -= earlierFactor;
+                    totalQty -= earlierTotal;
 
                     // Walks up through phantom parents, multiplying the count by each parent's
                     // quantity; for example 2 per phantom and 3 phantoms per first-level parent
@@ -214,6 +220,8 @@ namespace RaldeRio.VaultCommon
                             totalQty = totalQty * iterBOMInst.Quant;
                         }
                     }
+                    actualFactor += earlierFactor;
+                    totalQty += earlierTotal;
                 }
             }
 

@@ -133,21 +133,22 @@ namespace RaldeRio.VaultCommon
 
         public static bool CreateInitiateJobs(string serverName, out string jobLogMsg)
         {
-            // Null user and password fall back to the "JobUser" account; -1 selects the default
-            // priority.
+            // Null user and password fall back to the account in the user settings, by default
+            // "JobUser"; -1 selects the default priority.
             return CreateInitiateJobs(serverName, null, null, -1, out jobLogMsg);
         }
 
         /// <summary>
-        /// The priority argument is never used; each library gets CreateInitiateJob's default
+        /// Each library's job gets the given priority; below 1 it gets CreateInitiateJob's default
         /// priority. r starts true and only turns false when a job fails.
         /// </summary>
         public static bool CreateInitiateJobs(string serverName, string user, string password, int priority, out string jobLogMsg)
         {
-            // With an empty password the user name is reused, e.g. user "JobUser" signs in with
-            // password "JobUser".
-            if (string.IsNullOrWhiteSpace(user)) user = "JobUser";
-            if (string.IsNullOrWhiteSpace(password)) password = user;
+            // Without a user, the account comes from the user settings (section "Jobber", values
+            // "User" and "Password"), by default user "JobUser" with password "JobUser"; a password
+            // that is given, or a given user's empty one, is used as it is.
+            if (string.IsNullOrWhiteSpace(user) && string.IsNullOrWhiteSpace(password)) password = Registry.GetUserSetting("Jobber", "Password", "JobUser");
+            if (string.IsNullOrWhiteSpace(user)) user = Registry.GetUserSetting("Jobber", "User", "JobUser");
 
 
             bool r = true;
@@ -158,13 +159,12 @@ namespace RaldeRio.VaultCommon
             using (Autodesk.Connectivity.WebServicesTools.WebServiceManager webSvcMgr = new WebServiceManager(new AnonymousCredentials(serverName)))
             {
 
-                // jobLogMsg is still empty at this point, so this adds nothing; per-library
-                // entries are not separated by line breaks in this overload.
-                jobLogMsg += ((string.IsNullOrWhiteSpace(jobLogMsg) ? "" : "\r\n"));
-
                 //job pro kazdy vault knihovny
                 foreach (Autodesk.Connectivity.WebServices.KnowledgeVault kv in webSvcMgr.FilestoreVaultService.GetAllKnowledgeVaults())
                 {
+                    // Separates each library's log entry with a line break, as in the Windows
+                    // authentication overload.
+                    jobLogMsg += ((string.IsNullOrWhiteSpace(jobLogMsg) ? "" : "\r\n"));
 
                     WebServiceManager kvMgr = new WebServiceManager(
                         new UserPasswordCredentials(serverName, kv.Name, user, password));
@@ -180,7 +180,7 @@ namespace RaldeRio.VaultCommon
                             string jlm = null;
                             // The && keeps r false once any library fails; CreateInitiateJob is
                             // still called for every library, since it sits left of the &&.
-                            r = CreateInitiateJob(kvMgr.JobService, out jlm) && r;
+                            r = CreateInitiateJob(kvMgr.JobService, priority, out jlm) && r;
                             jobLogMsg += jlm;
                         }
                         else
@@ -208,8 +208,8 @@ namespace RaldeRio.VaultCommon
         }
 
         /// <summary>
-        /// The priority argument is never used here either; each library is signed in with the
-        /// current Windows identity.
+        /// Each library's job gets the given priority, as above; each library is signed in with
+        /// the current Windows identity.
         /// </summary>
         public static bool CreateInitiateJobsUsingWinAuth(string serverName, int priority, out string jobLogMsg)
         {
@@ -239,7 +239,7 @@ namespace RaldeRio.VaultCommon
                             string jlm = null;
                             // The && keeps r false once any library fails; CreateInitiateJob is
                             // still called for every library, since it sits left of the &&.
-                            r = CreateInitiateJob(kvMgr.JobService, out jlm) && r;
+                            r = CreateInitiateJob(kvMgr.JobService, priority, out jlm) && r;
                             jobLogMsg += jlm;
                         }
                         else

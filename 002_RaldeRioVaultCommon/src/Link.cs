@@ -89,7 +89,7 @@ namespace RaldeRio.VaultCommon
                 // The object id is the full path of the first folder returned for the master id,
                 // followed by the file name.
                 _VeLinkObjectId = _vltCon.WebServiceManager.DocumentService.GetFoldersByFileMasterId(_file.MasterId)[0].FullName + "/" + _file.Name;
-                _WebLinkSearch = _admsBaseUrl + "webclient/AdvancedSearchForm.aspx?SearchType=files&SearchText=" + _file.Name;
+                _WebLinkSearch = _admsBaseUrl + "webclient/AdvancedSearchForm.aspx?SearchType=files&SearchText=" + HttpUtility.UrlEncode(_file.Name);
                 _WebLinkDwfFileView = _admsBaseUrl + "webclient/Forms/DwfFileView.aspx?fileid=" + _file.Id.ToString();
                 _WebLinkObjectPreview = _admsBaseUrl + "webclient/FilePreviewPage.aspx?iterationid=" + _file.Id.ToString();
                 return;
@@ -99,7 +99,7 @@ namespace RaldeRio.VaultCommon
             if (_item != null)
             {
                 _VeLinkObjectId = _item.ItemNum;
-                _WebLinkSearch = _admsBaseUrl + "webclient/AdvancedSearchForm.aspx?SearchType=items&SearchText=" + _item.ItemNum;
+                _WebLinkSearch = _admsBaseUrl + "webclient/AdvancedSearchForm.aspx?SearchType=items&SearchText=" + HttpUtility.UrlEncode(_item.ItemNum);
                 _WebLinkObjectPreview = _admsBaseUrl + "webclient/ItemPreviewPage.aspx?iterationid=" + _item.Id.ToString();
                 return;
             }

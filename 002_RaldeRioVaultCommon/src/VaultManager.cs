@@ -221,10 +221,10 @@ namespace RaldeRio.VaultCommon
                         if (pd.EntClassAssocArray.Count(eca => eca.EntClassId.Equals(Entity.ClassIds.FLDR.ToString())) == 0) continue;
                         string dispName = pd.DispName;
                         // Folder display names are keyed without their trailing " (...)" suffix,
-                        // so "Title (Folder)" is stored under "Title". Unlike the other property
-                        // maps, duplicates are not skipped here: a second definition that trims to
-                        // the same key makes Add throw.
+                        // so "Title (Folder)" is stored under "Title". As in the other property
+                        // maps, a later definition that trims to the same key is skipped.
                         if (dispName.Contains(" (")) dispName = dispName.Remove(dispName.IndexOf(" ("));
+                        if (_propDefsFOLDER.ContainsKey(dispName)) continue;
                         _propDefsFOLDER.Add(dispName, pd);
                     }
                 }
@@ -382,7 +382,7 @@ namespace RaldeRio.VaultCommon
             PropDef propDef = AllPropDefs.FirstOrDefault(d => d.DispName.Equals(propDispName, StringComparison.InvariantCultureIgnoreCase));
             // Throws both when the name is unknown and when the definition is not associated with
             // the requested entity class.
-            if (propDef == null || null == propDef.EntClassAssocArray.FirstOrDefault(a =>
+            if (propDef == null || propDef.EntClassAssocArray == null || null == propDef.EntClassAssocArray.FirstOrDefault(a =>
                                                                                        a.EntClassId.Equals(entityType.ToString(), StringComparison.OrdinalIgnoreCase)))
             {
                 throw new Exception(string.Format("vlastnost [{0}] neexistuje pro entitu [{1}]", propDispName, entityType));
@@ -406,7 +406,7 @@ namespace RaldeRio.VaultCommon
                 //načtu pro zadanou primární entitu požadovanou vlastnost (projdu celý seznam vlastností)
                 propDefs[i] = AllPropDefs.FirstOrDefault(pd => pd.DispName.Equals(propDisplayNames[i]));
                 //pokud nebylo nic nalezeno nebo vlastnost není přiřazena k entitě příslušného typu, hlásím chybu
-                if (propDefs[i] == null || propDefs[i].EntClassAssocArray.Count(eca => eca.EntClassId.Equals(vaultEntityType.ToString(), StringComparison.InvariantCultureIgnoreCase)) == 0)
+                if (propDefs[i] == null || propDefs[i].EntClassAssocArray == null || propDefs[i].EntClassAssocArray.Count(eca => eca.EntClassId.Equals(vaultEntityType.ToString(), StringComparison.InvariantCultureIgnoreCase)) == 0)
                 {
                     missingPropDispNames += string.Format("[{0}]; ", propDisplayNames[i]);
                 }

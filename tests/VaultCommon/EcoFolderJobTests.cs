@@ -105,7 +105,7 @@ namespace Tests.VaultCommon
             lib.JobQueueEnabled = false;
 
             Assert.True(Jobber.CreateInitiateJobs(Srv.Name, out string log), log);
-            Assert.Equal("Vault [Vault]: job [RaldeRio.Import] createdVault [Lib]: JobQueue not enabled", log);
+            Assert.Equal("Vault [Vault]: job [RaldeRio.Import] created\r\nVault [Lib]: JobQueue not enabled", log);
             Job job = V.Jobs.Single();
             Assert.Equal(new object[] { "RaldeRio.Import", 7 }, new object[] { job.Typ, job.Priority });
             Assert.True(Jobber.IsInitiateJob(new JobParams(job.ParamArray).ToDict));
@@ -116,6 +116,7 @@ namespace Tests.VaultCommon
             Assert.Single(V.Jobs);
             Assert.Single(lib.Jobs);
 
+            Assert.True(Jobber.CreateInitiateJobs(Srv.Name, "Administrator", "", -1, out log), log);
             Assert.ThrowsAny<Exception>(() => Jobber.CreateInitiateJobs(Srv.Name, "nobody", null, 1, out log));
         }
 

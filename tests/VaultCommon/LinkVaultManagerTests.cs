@@ -27,7 +27,7 @@ namespace Tests.VaultCommon
             Assert.Equal("$/Docs/My file.idw", link.VeLinkObjectID);
             Assert.Equal($"{adms}Services/EntityDataCommandRequest.aspx?Vault=Vault&ObjectId={HttpUtility.UrlEncode("$/Docs/My file.idw")}&ObjectType=File&Command=Select", link.VeLinkAsHttp);
             Assert.Equal($"{adms}webclient/Forms/DwfFileView.aspx?fileid={v1.Id}", link.WebLinkDwfFileView);
-            Assert.Equal($"{adms}webclient/AdvancedSearchForm.aspx?SearchType=files&SearchText=My file.idw", link.WebLinkSearch);
+            Assert.Equal($"{adms}webclient/AdvancedSearchForm.aspx?SearchType=files&SearchText={HttpUtility.UrlEncode("My file.idw")}", link.WebLinkSearch);
             Assert.Equal($"{tc}{Pid("FILE:Latest:" + v1.MasterId)}=&itemtype=File", link.TcLinkMaster);
             Assert.Equal($"{tc}{Pid("FILE:History:" + v1.Id)}=&itemtype=File", link.TcLinkVersion);
             Assert.Equal(link.TcLinkMaster, new Link(cn, v2).TcLinkMaster);
@@ -50,6 +50,7 @@ namespace Tests.VaultCommon
                 new PropDef { Id = 1, DispName = "Title", EntClassAssocArray = For("FILE", "ITEM", "CO", "CUSTENT") },
                 new PropDef { Id = 2, DispName = "title", EntClassAssocArray = For("ITEM") },
                 new PropDef { Id = 3, DispName = "Title (Folder)", EntClassAssocArray = For("FLDR") },
+                new PropDef { Id = 7, DispName = "Title (Name)", EntClassAssocArray = For("FLDR") },
                 new PropDef { Id = 4, DispName = "Loose" } });
             V.Cats.AddRange(new[] { new Cat { Id = 5, Name = "Part", EntClassIdArray = new[] { "ITEM" } }, new Cat { Id = 6, Name = "Drawing", EntClassIdArray = new[] { "FILE" } } });
             var vm = new VaultManager(Vlt.SignIn(Srv));
