@@ -6,7 +6,6 @@ namespace RaldeRio.VaultCommon
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
 
     public class FolderCloner
@@ -22,13 +21,9 @@ namespace RaldeRio.VaultCommon
         /// </summary>
         public FolderCloner(Connection vltCn, bool inclACL, int cloneToDepth)
         {
-            this._vaultAllPropDefsFLDR = null;
-            this._inclACL = false;
-            this._cloneToDepth = 0x63;
-            this._currentDepth = -1;
             this._vltCn = vltCn;
             this._inclACL = inclACL;
-            this._cloneToDepth = (cloneToDepth > 0) ? cloneToDepth : 0x63;
+            this._cloneToDepth = (cloneToDepth > 0) ? cloneToDepth : 99;
             this._currentDepth = -1;
         }
 
@@ -37,13 +32,9 @@ namespace RaldeRio.VaultCommon
         /// </summary>
         public FolderCloner(Connection vltCn, bool inclACL, bool inclSubfolders)
         {
-            this._vaultAllPropDefsFLDR = null;
-            this._inclACL = false;
-            this._cloneToDepth = 0x63;
-            this._currentDepth = -1;
             this._vltCn = vltCn;
             this._inclACL = inclACL;
-            this._cloneToDepth = inclSubfolders ? 0x63 : 1;
+            this._cloneToDepth = inclSubfolders ? 99 : 1;
             this._currentDepth = -1;
         }
 
@@ -54,7 +45,7 @@ namespace RaldeRio.VaultCommon
 
         public bool CopyFolder(Folder sourceFolder, Folder parentFolder, string newFolderName, bool includeProperties, out string errMsg)
         {
-            bool flag = false;
+            bool copied = false;
             errMsg = "";
             // Every call raises the depth here and lowers it again before returning, even after an
             // exception, so recursive calls see their own level and the counter is back at -1 once
@@ -84,36 +75,35 @@ namespace RaldeRio.VaultCommon
                 }
                 if (includeProperties)
                 {
-                    List<long> list = new List<long>();
-                    List<object> list2 = new List<object>();
-                    foreach (PropInst inst in this._vltCn.WebServiceManager.PropertyService.GetPropertiesByEntityIds(Entity.ClassIds.FLDR.ToString(), new long[] { sourceFolder.Id }))
+                    List<long> propDefIds = new List<long>();
+                    List<object> propVals = new List<object>();
+                    foreach (PropInst propInst in this._vltCn.WebServiceManager.PropertyService.GetPropertiesByEntityIds(Entity.ClassIds.FLDR.ToString(), new long[] { sourceFolder.Id }))
                     {
-                        PropInst propInst = inst;
-                        PropDef def = this.VaultAllFolderPropDefs.FirstOrDefault<PropDef>(pd => pd.Id == propInst.PropDefId);
+                        PropDef def = this.VaultAllFolderPropDefs.FirstOrDefault(pd => pd.Id == propInst.PropDefId);
                         // System properties are skipped, and only user-defined values are copied
                         // across.
                         if (def.IsSys)
                         {
                             continue;
                         }
-                        list.Add(propInst.PropDefId);
-                        list2.Add(propInst.Val);
+                        propDefIds.Add(propInst.PropDefId);
+                        propVals.Add(propInst.Val);
                     }
                     // Runs even when no user-defined properties were found, in which case it is
                     // passed empty arrays.
-                    this._vltCn.WebServiceManager.DocumentServiceExtensions.UpdateFolderProperties(new long[] { folder.Id }, list.ToArray(), list2.ToArray());
+                    this._vltCn.WebServiceManager.DocumentServiceExtensions.UpdateFolderProperties(new long[] { folder.Id }, propDefIds.ToArray(), propVals.ToArray());
                 }
-                flag = true;
+                copied = true;
                 // _currentDepth is 0 for the top folder, so children are copied only while it is
                 // below _cloneToDepth; a depth of 1 copies the folder and its direct subfolders,
                 // and 99 acts as no practical limit.
                 if (this._cloneToDepth > this._currentDepth)
                 {
-                    foreach (Folder folder2 in this._vltCn.WebServiceManager.DocumentService.GetFoldersByParentId(sourceFolder.Id, false))
+                    foreach (Folder subFolder in this._vltCn.WebServiceManager.DocumentService.GetFoldersByParentId(sourceFolder.Id, false))
                     {
                         // The first failing subfolder stops its siblings and passes its error
-                        // message up; flag is already true, so this level still reports success.
-                        if (!this.CopyFolder(folder2, folder, folder2.Name, includeProperties, out errMsg))
+                        // message up; copied is already true, so this level still reports success.
+                        if (!this.CopyFolder(subFolder, folder, subFolder.Name, includeProperties, out errMsg))
                         {
                             break;
                         }
@@ -126,12 +116,12 @@ namespace RaldeRio.VaultCommon
                 errMsg = exception.Message;
             }
             this._currentDepth--;
-            return flag;
+            return copied;
         }
 
         public bool CopyFolder(Folder sourceFolder, Folder parentFolder, string newFolderName, long[] propDefIds, object[] propVals, out string errMsg)
         {
-            bool flag = false;
+            bool copied = false;
             errMsg = "";
             this._currentDepth++;
             try
@@ -159,14 +149,14 @@ namespace RaldeRio.VaultCommon
                     }
                     this._vltCn.WebServiceManager.DocumentServiceExtensions.UpdateFolderProperties(new long[] { folder.Id }, propDefIds, propVals);
                 }
-                flag = true;
+                copied = true;
                 if (this._cloneToDepth > this._currentDepth)
                 {
-                    foreach (Folder folder2 in this._vltCn.WebServiceManager.DocumentService.GetFoldersByParentId(sourceFolder.Id, false))
+                    foreach (Folder subFolder in this._vltCn.WebServiceManager.DocumentService.GetFoldersByParentId(sourceFolder.Id, false))
                     {
                         // Explicit property values apply only to the top folder; subfolders are
                         // created with no property values set.
-                        if (!this.CopyFolder(folder2, folder, folder2.Name, (long[]) null, (object[]) null, out errMsg))
+                        if (!this.CopyFolder(subFolder, folder, subFolder.Name, null, null, out errMsg))
                         {
                             break;
                         }
@@ -179,7 +169,7 @@ namespace RaldeRio.VaultCommon
                 errMsg = exception.Message;
             }
             this._currentDepth--;
-            return flag;
+            return copied;
         }
 
         private PropDef[] VaultAllFolderPropDefs
@@ -188,7 +178,7 @@ namespace RaldeRio.VaultCommon
             {
                 // Definitions are fetched once and cached for the life of this instance, and an
                 // empty result is fetched again on the next access.
-                if ((this._vaultAllPropDefsFLDR == null) || (this._vaultAllPropDefsFLDR.Count<PropDef>() == 0))
+                if ((this._vaultAllPropDefsFLDR == null) || (this._vaultAllPropDefsFLDR.Count() == 0))
                 {
                     this._vaultAllPropDefsFLDR = this._vltCn.WebServiceManager.PropertyService.GetPropertyDefinitionsByEntityClassId(Entity.ClassIds.FLDR.ToString());
                 }
