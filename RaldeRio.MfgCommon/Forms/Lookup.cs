@@ -367,12 +367,12 @@ namespace RaldeRio.MfgCommon.Forms
                         // Tab index steps by 1000 per display position, so tabbing through the
                         // filters follows the visible column order. For example, display index 3
                         // gives 3000.
-                        int displayIndex = _DataGridView.Columns[i].DisplayIndex * 1000;
+                        int tabIndex = _DataGridView.Columns[i].DisplayIndex * 1000;
                         Rectangle rect = _DataGridView.GetColumnDisplayRectangle(i, false);
 
                         // Filter i belongs to grid column i, which assumes the grid columns are
                         // generated from the table in the same order.
-                        _Filters[i].SetLocationAndTabIndex(rect, FilterLineY, displayIndex);
+                        _Filters[i].SetLocationAndTabIndex(rect, FilterLineY, tabIndex);
                     }
                 }
             }
@@ -424,7 +424,7 @@ namespace RaldeRio.MfgCommon.Forms
         private void StatusLabelUpdate()
         {
             if(_DbDataAdapter == null)
-                statusLabel1.Text = string.Format("{0}", _DataGridView.Rows.Count.ToString());
+                statusLabel1.Text = _DataGridView.Rows.Count.ToString();
             else
                 statusLabel1.Text = string.Format("{0}/{1:0.00}s", _DataGridView.Rows.Count.ToString(), (System.DateTime.Now - DataPopulateStartedAt).TotalMilliseconds / 1000f);
         }
@@ -473,7 +473,7 @@ namespace RaldeRio.MfgCommon.Forms
 
             OnRowSelected(new LookupPickEventArgs(_SelectedDataRow, string.Empty, MouseButtons.None));
         }
-        private void UserDataGrid_Resize(object sender, EventArgs e)
+        private void Lookup_Resize(object sender, EventArgs e)
         {
             RearrangeFilters();
         }
@@ -703,7 +703,7 @@ namespace RaldeRio.MfgCommon.Forms
             this.Name = "Lookup";
             this.Size = new System.Drawing.Size(263, 191);
             this.MouseClick += new System.Windows.Forms.MouseEventHandler(this.Lookup_MouseClick);
-            this.Resize += new System.EventHandler(this.UserDataGrid_Resize);
+            this.Resize += new System.EventHandler(this.Lookup_Resize);
             ((System.ComponentModel.ISupportInitialize)(this._DataGridView)).EndInit();
             this._StatusStrip.ResumeLayout(false);
             this._StatusStrip.PerformLayout();
