@@ -17,7 +17,7 @@ namespace RaldeRio.VaultCommon
     /// </summary>
     public class FileBOMRetriever
     {
-        private ADSK.Currency.Connections.Connection cc;
+        private ADSK.Currency.Connections.Connection vltCon;
         private Dictionary<long, AWC.BOM> FileBOMCache = null;
 
         public FileBOMRetriever(ADSK.Currency.Connections.Connection vaultConnection)
@@ -27,7 +27,7 @@ namespace RaldeRio.VaultCommon
         }
 
         //----------------------------------------------------------------------
-        public ADSK.Currency.Connections.Connection VltCon { get => cc; private set => cc = value; }
+        public ADSK.Currency.Connections.Connection VltCon { get => vltCon; private set => vltCon = value; }
         public WebServiceManager WebSvcMgr { get { return VltCon.WebServiceManager; } }
         //----------------------------------------------------------------------
 

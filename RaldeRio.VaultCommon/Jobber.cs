@@ -78,7 +78,7 @@ namespace RaldeRio.VaultCommon
                     case "240":
                         // A disabled queue returns false with msg "JobQueueDisabled", so callers
                         // can tell it apart from other failures, which leave msg empty.
-                        msg = string.Format("JobQueueDisabled");
+                        msg = "JobQueueDisabled";
                         Logger.WriteLog(Filer.eFileLocation.RoamingThenCommon, Logger.eLogLevel.Error, msg, null);
                         break;
 

@@ -170,10 +170,9 @@ namespace RaldeRio.VaultCommon
 
         private string GetPermLink(long entityId, EntPersistOpt linkType)
         {
-            string permLink = "";
             // Trailing '=' padding is trimmed here, and the format below adds a single "=" back
             // after the "m"-prefixed id.
-            permLink = this._vltCon.WebServiceManager.KnowledgeVaultService.GetPersistentIds(this._VeLinkObjectType.ToUpper(), new long[] { entityId }, linkType).FirstOrDefault<string>();
+            string permLink = this._vltCon.WebServiceManager.KnowledgeVaultService.GetPersistentIds(this._VeLinkObjectType.ToUpper(), new long[] { entityId }, linkType).FirstOrDefault();
             permLink = permLink.TrimEnd(new char[] { '=' });
 
             Uri uri = new Uri(this._vltCon.WebServiceManager.InformationService.Url);

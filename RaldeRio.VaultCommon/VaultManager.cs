@@ -395,7 +395,7 @@ namespace RaldeRio.VaultCommon
             // An empty or null list is rejected rather than returning an empty array.
             if (propDisplayNames == null || propDisplayNames.Length == 0)
             {
-                throw new Exception(string.Format("seznam názvů vlastností je prázdný"));
+                throw new Exception("seznam názvů vlastností je prázdný");
             }
             PropDef[] propDefs = new PropDef[propDisplayNames.Length];
             string missingPropDispNames = "";
