@@ -23,28 +23,26 @@ namespace ValteNo
         internal Autodesk.Connectivity.WebServices.NumSchm[] GetNumberScheme()
         {
             // Schemes that are not activated are never returned.
-            Autodesk.Connectivity.WebServices.NumSchm[] numSchm = Connection.WebServiceManager.DocumentService.GetNumberingSchemesByType(Autodesk.Connectivity.WebServices.NumSchmType.Activated);
-            return numSchm;
+            return Connection.WebServiceManager.DocumentService.GetNumberingSchemesByType(Autodesk.Connectivity.WebServices.NumSchmType.Activated);
         }
 
         /// <summary>
         /// Makes one service call per number, so a count of zero or less yields an empty list. If a
         /// call fails, the numbers generated before it are not returned.
         /// </summary>
-        internal List<string> GenerateNumber(long schmID, string[] fieldImputs, int numberForReservation)
+        internal List<string> GenerateNumber(long schmID, string[] fieldInputs, int numberForReservation)
         {
             List<String> list = new List<string>();
             for (int i = 0; i < numberForReservation; i++)
             {
-                list.Add(Connection.WebServiceManager.DocumentService.GenerateFileNumber(schmID, fieldImputs));
+                list.Add(Connection.WebServiceManager.DocumentService.GenerateFileNumber(schmID, fieldInputs));
             }
             return list;
         }
 
         internal long GetSchmID(NumSchm numSchm)
         {
-            long schmID = numSchm.SchmID;
-            return schmID;
+            return numSchm.SchmID;
         }
 
         internal Connection Connection { get => connection; set => connection = value; }

@@ -10,7 +10,7 @@ namespace ValteNo
         #region *** Private data members ***
 
         List<string> numbers = new List<string>();
-        string schmemeName = string.Empty;
+        string schemeName = string.Empty;
         string info = string.Empty;
 
         #endregion
@@ -26,7 +26,7 @@ namespace ValteNo
             _messgeText_textBox.Text = string.Format("{0}\r\n\r\n{1}", resultMessage, info);
             // Keeps the caller's list itself, so later changes to it show up in export and copy.
             this.numbers = numbers;
-            this.schmemeName = schemeName;
+            this.schemeName = schemeName;
         }
         #endregion
 
@@ -69,7 +69,7 @@ namespace ValteNo
                     using (StreamWriter file = new System.IO.StreamWriter(dlg.FileName, true))
                     {
                         file.WriteLine("==========================================================================================");
-                        file.WriteLine(string.Format("{0}:  {1} {2}.", now.ToString(), Properties.Resources.Msg_ExportNumbersFromNumberScheme, schmemeName));
+                        file.WriteLine(string.Format("{0}:  {1} {2}.", now.ToString(), Properties.Resources.Msg_ExportNumbersFromNumberScheme, schemeName));
                         file.WriteLine("==========================================================================================");
                         file.WriteLine();
 

@@ -61,8 +61,7 @@ namespace ValteNo
                 cmdItem.Execute += cmd_numberReservation_Execute;
 
                 cmdAbout = new CommandItem(Resources._internalName + "." + "AboutBox", 
-                                        string.Format("{0}", 
-                                                        Resources.Cmd_AboutBox)) 
+                                        Resources.Cmd_AboutBox) 
                                         {
                                                         ToolbarPaintStyle = PaintStyle.TextAndImage, 
                                                         Hint = Resources.Cmd_AboutAddin, 
