@@ -22,7 +22,7 @@ namespace RaldeRio.MfgCommon
         /// <param name="sErrMsg">vystupni error</param>
         public static bool GetDataTable(IDbConnection iDbCnn, string selectQuery, out DataTable mTable, out string sErrMsg)
         {
-            bool b = true;
+            bool ret = true;
             sErrMsg = "";
             mTable = null;
             try
@@ -34,14 +34,14 @@ namespace RaldeRio.MfgCommon
             {
                 sErrMsg = ex.ToString();
                 Logger.WriteLog(Filer.eFileLocation.TempFolder, Logger.eLogLevel.Error, "DbData.GetDataTable", ex);
-                b = false;
+                ret = false;
             }
             finally
             {
                 try { iDbCnn.Close(); }
                 catch { }
             }
-            return b;
+            return ret;
         }
 
 
@@ -181,22 +181,22 @@ namespace RaldeRio.MfgCommon
 
                 if ((sQ_SqlUsername.Length == 0) || (sQ_SqlPwd.Equals("\\heslo nebylo nikdy zadáno\\")))
                 {
-                    RaldeRio.MfgCommon.Forms.SqlLoginForm l = new RaldeRio.MfgCommon.Forms.SqlLoginForm("SQL login", allowToEnterServerNameAndDatabaseDuringLogin);
-                    l.txtSrv.Text = server;
-                    l.txtDb.Text = database;
-                    l.txtUser.Text = sQ_SqlUsername;
-                    l.ShowDialog(parentForm);
-                    if (l.DialogResult != DialogResult.OK)
+                    RaldeRio.MfgCommon.Forms.SqlLoginForm loginForm = new RaldeRio.MfgCommon.Forms.SqlLoginForm("SQL login", allowToEnterServerNameAndDatabaseDuringLogin);
+                    loginForm.txtSrv.Text = server;
+                    loginForm.txtDb.Text = database;
+                    loginForm.txtUser.Text = sQ_SqlUsername;
+                    loginForm.ShowDialog(parentForm);
+                    if (loginForm.DialogResult != DialogResult.OK)
                     {  // neni zadano heslo
                         errMsg = "přihlášení zrušeno uživatelem";
-                        l.Dispose();
+                        loginForm.Dispose();
                         break;
                     }
-                    server = l.txtSrv.Text;
-                    database = l.txtDb.Text;
-                    sQ_SqlUsername = l.txtUser.Text;
-                    sQ_SqlPwd = l.txtPwd.Text;
-                    l.Dispose();
+                    server = loginForm.txtSrv.Text;
+                    database = loginForm.txtDb.Text;
+                    sQ_SqlUsername = loginForm.txtUser.Text;
+                    sQ_SqlPwd = loginForm.txtPwd.Text;
+                    loginForm.Dispose();
                 }
 
                 string sCon = String.Format("SERVER={0}; DATABASE={1}; UID={2}; PWD={3}; APP={4}", server, database, sQ_SqlUsername, sQ_SqlPwd, "CADS link");
@@ -229,9 +229,9 @@ namespace RaldeRio.MfgCommon
                 {
                     if (ex.GetType().Name == "SqlException")
                     {
-                        string a = String.Format("\r\n\r\nServer: {0}\r\nDatabáze: {1}\r\nJméno: {2}", server, database, sQ_SqlUsername);
-                        SqlException ss = (SqlException)ex;
-                        MessageBox.Show(ss.Message + a, "Chyba přihlášení k serveru");
+                        string loginInfo = String.Format("\r\n\r\nServer: {0}\r\nDatabáze: {1}\r\nJméno: {2}", server, database, sQ_SqlUsername);
+                        SqlException sqlEx = (SqlException)ex;
+                        MessageBox.Show(sqlEx.Message + loginInfo, "Chyba přihlášení k serveru");
                     }
                     else
                     {
